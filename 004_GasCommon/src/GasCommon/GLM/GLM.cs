@@ -1,0 +1,2 @@
+namespace GasCommon.GLM {
+}

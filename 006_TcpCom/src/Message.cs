@@ -1,0 +1,12 @@
+namespace TcpCom
+{
+    public class Message 
+	{
+
+        public int MsgID;
+        public string MsgTitle;
+        public string MsgBody;
+
+    }
+
+}
