@@ -6,7 +6,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net.Sockets;
 using System.Xml;
-using TcpComLibrary;
+using TcpCom;
 using Utilities;
 
 namespace GasCommon

@@ -22,9 +22,9 @@ namespace GasCommon
 
         public string ValidationMessage { get; internal set; } = "";
 
-        public Dictionary<string, (string ColName, string ColType, int ColLength)>? AllColumns { get; internal set; } = null;
+        public Dictionary<string, (string aliasName, string type, int csvIndex)>? AllColumns { get; internal set; } = null;
 
-        public List<(string colNameReal, string? colNameDisplay, int colLength)>? Columns { get; internal set; } = null;
+        public List<(string aliasName, string type, int csvIndex)>? Columns { get; internal set; } = null;
         public List<(string Name, int ID, int Red, int Green, int Blue, bool Visible)>? Colours { get; internal set; } = null;
         public List<(string Name, int ID, bool Visible)>? Shapes { get; internal set; } = null;
         public List<(string Name, int ID, bool Visible)>? Sizes { get; internal set; } = null;
@@ -394,7 +394,7 @@ namespace GasCommon
             RawDataCsv = new DataTable();
             Create_IOGasToEsriSymbolTable();
 
-            Columns = new List<(string colNameReal, string? colNameDisplay, int colLength)>();
+            Columns = new List<(string aliasName, string type, int csvIndex)>();
             AllColumns = new Dictionary<string, (string, string, int)>();
             Colours = new List<(string Name, int ID, int Red, int Green, int Blue, bool Visible)>();
             Shapes = new List<(string, int, bool)>();
@@ -406,7 +406,7 @@ namespace GasCommon
         }
 
 
-        internal void ExtractUniqueLegendCombinations(int? msgID)
+        internal void ExtractUniqueLegendCombinations(int? msgID = null)
         {
             Logging.LogInfo(this, $"[msg:{msgID}] ");
 
@@ -429,7 +429,7 @@ namespace GasCommon
         }
 
 
-        internal void PopulateCompositeLegendControlField(int? msgID)
+        internal void PopulateCompositeLegendControlField(int? msgID = null)
         {
             Logging.LogInfo(this, $"[msg:{msgID}]");
 
@@ -472,7 +472,7 @@ namespace GasCommon
         }
 
 
-        internal void ResolveSpatialRefCode(int? msgID)
+        internal void ResolveSpatialRefCode(int? msgID = null)
         {
             Logging.LogInfo(this, $"[msg:{msgID}]");
 
