@@ -190,7 +190,7 @@ namespace acQuireDirectClient
                             row.Append("," + Sub(aDetail != null ? aDetail.Value : String.Empty));
                         }
 
-                        var dr = (xDR)ObjectFactory.Get(GLMObjectType.eXDR);
+                        var dr = (xDR)ObjectFactory.Get(GLMObjectType.xDR);
                         dr.Value = row.ToString();
 
                         rows.Add(dr);
@@ -204,7 +204,7 @@ namespace acQuireDirectClient
             private void GetSpecialColumns(GLMGetDataDone msg)
             {
 
-                xSpecialColumns spc = (xSpecialColumns)ObjectFactory.Get(GLMObjectType.eXSPC);
+                xSpecialColumns spc = (xSpecialColumns)ObjectFactory.Get(GLMObjectType.xSpecialColumns);
                 spc.id = "SampleID";
                 spc.map_east = "East";
                 spc.map_north = "North";
@@ -332,13 +332,13 @@ namespace acQuireDirectClient
             private void GetSpecialColumns(GLMGetDataDone msg)
             {
 
-                xSpecialColumns spc = (xSpecialColumns)ObjectFactory.Get(GLMObjectType.eXSPC);
+                xSpecialColumns spc = (xSpecialColumns)ObjectFactory.Get(GLMObjectType.xSpecialColumns);
                 spc.id = "SampleID";
                 spc.dh_group = "HoleID";
-                // These two names differ in case from the "DepthFrom" and "DepthTo" columns; any
-                // lookup by the tool then depends on how it compares case.
-                spc.dh_depth_from = "depthFrom";
-                spc.dh_depth_to = "depthTo";
+                // These names must equal the "DepthFrom" and "DepthTo" column aliases, because the
+                // analysis tool looks columns up by these strings.
+                spc.dh_depth_from = "DepthFrom";
+                spc.dh_depth_to = "DepthTo";
                 spc.map_east = "East";
                 spc.map_north = "North";
                 spc.map_elevation = "Elevation";
@@ -393,7 +393,7 @@ namespace acQuireDirectClient
                             row.Append("," + Sub(aDetail != null ? aDetail.Value : String.Empty));
                         }
 
-                        xDR dr = (xDR)ObjectFactory.Get(GLMObjectType.eXDR);
+                        xDR dr = (xDR)ObjectFactory.Get(GLMObjectType.xDR);
                         dr.Value = row.ToString();
 
                         rows.Add(dr);
@@ -427,11 +427,11 @@ namespace acQuireDirectClient
         /// </summary>
         public GLMGetDataDone GetEmptyData()
 		{
-            GLMGetDataDone msg = (GLMGetDataDone)(ObjectFactory.Get(GLMObjectType.GetDataDone));
+            GLMGetDataDone msg = (GLMGetDataDone)(ObjectFactory.Get(GLMObjectType.GLMGetDataDone));
 
             msg.columns = new xColumn[] { };
             msg.DRs = new xDR[] { };
-            xSpecialColumns spc = (xSpecialColumns)ObjectFactory.Get(GLMObjectType.eXSPC);
+            xSpecialColumns spc = (xSpecialColumns)ObjectFactory.Get(GLMObjectType.xSpecialColumns);
             msg.specialColumns = spc;
             msg.stateNull = true;
             return msg;
@@ -441,7 +441,7 @@ namespace acQuireDirectClient
         public GLMGetDataDone GetData(IAcquireDirectConnection _acquireConnection)
         {
 
-            GLMGetDataDone msg = (GLMGetDataDone)(ObjectFactory.Get(GLMObjectType.GetDataDone));
+            GLMGetDataDone msg = (GLMGetDataDone)(ObjectFactory.Get(GLMObjectType.GLMGetDataDone));
 
             acquireConnection = _acquireConnection;
                 
@@ -484,7 +484,7 @@ namespace acQuireDirectClient
 
         public static void CreateColumn(String origName, String aliasName, String colType, List<xColumn> cols, int position = -1)
         {
-            xColumn fld = (xColumn)ObjectFactory.Get(GLMObjectType.eXCOL);
+            xColumn fld = (xColumn)ObjectFactory.Get(GLMObjectType.xColumn);
 
             fld.aliasName = aliasName;
             fld.origonalName = origName;

@@ -128,9 +128,8 @@ namespace acQuireDirectClient
                 if (!string.IsNullOrEmpty(Globals.Debug_ReturnMessagePath))
                 {
                     Logging.LogInfo(this, "Returning Tests Data Message from file : " + Globals.Debug_ReturnMessagePath);
-                    // In test mode this sends a view list again rather than a data message, and
-                    // dataMsg is refilled from the file.
-                    GetTestData();
+                    // GetTestData filled dataMsg from the file when the view list was asked for.
+                    Send_GetDataDone(dataMsg);
                     return;
                 }
 

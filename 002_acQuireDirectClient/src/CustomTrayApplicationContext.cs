@@ -78,7 +78,7 @@ namespace acQuireDirectClient
             Utilities.Logging.LogInfo(this, "Shutting down");
             // The status is marked as Shutdown before exiting, so the bridge can tell a
             // user-requested exit apart from a disconnect.
-            Globals.bridgeApp.GLMStatus = GasCommon.GLM.GLMClient_Base.GLMStatusEnum.GLMStatus_Shutdown;
+            Globals.bridgeApp.GLMStatus = GasCommon.GLM.GLMClient_Base.GLMStatusEnum.ShuttingDown;
             Globals.AppShutdown();
         }
 

@@ -16,7 +16,7 @@ namespace acQuireDirectClient
             var bytes = new Byte[data.Count];
             data.CopyTo(bytes, 0);
 
-            stream.Write(bytes);
+            stream.Write(bytes, 0, bytes.Length);
         }
 
         internal static ICollection<byte> ReadParams(FileStream stream)
@@ -25,7 +25,7 @@ namespace acQuireDirectClient
             // The buffer is sized from the whole stream length, so this expects the stream
             // positioned at its start. A single Read call may return fewer bytes than requested,
             // and any unfilled tail stays zero.
-            stream.Read(data);
+            stream.Read(data, 0, data.Length);
             return data;
         }
 

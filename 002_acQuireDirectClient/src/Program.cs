@@ -53,7 +53,6 @@ namespace acQuireDirectClient
             // These Windows Forms calls must run before any window is created, and FrmLogViewer is
             // created inside GetStartupConfigDefaults below.
             Application.EnableVisualStyles();
-            Application.SetHighDpiMode(HighDpiMode.SystemAware);
             Application.SetCompatibleTextRenderingDefault(false);
 
             GetStartupConfigDefaults();

@@ -1,0 +1,44 @@
+namespace acQuireDirectClient
+{
+    /// <summary>
+    /// A fixed dialog showing lines of text with an OK button.
+    /// </summary>
+    public class InfoDialog : Form
+    {
+        protected InfoDialog(string title, string text)
+        {
+            Text = title;
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterScreen;
+            MaximizeBox = MinimizeBox = false;
+            AutoSize = true;
+            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            Padding = new Padding(12);
+            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+            Controls.Add(new Label { Text = text, AutoSize = true, Dock = DockStyle.Top, Padding = new Padding(0, 0, 0, 12) });
+            Controls.Add(ok);
+            AcceptButton = ok;
+        }
+    }
+
+    public class AboutDialog : InfoDialog
+    {
+        public AboutDialog() : base("About " + Application.ProductName,
+            $"{Application.ProductName}\nBuild {Globals.BuildID}\nVersion {Application.ProductVersion}")
+        {
+        }
+    }
+
+    /// <summary>
+    /// The settings the program runs with, from App.config and the command line.
+    /// </summary>
+    public class SettingsDialog : InfoDialog
+    {
+        public SettingsDialog() : base(Application.ProductName + " settings",
+            $"Host: {Globals.HostAddress}\nPort: {Globals.Port}\nShowMonitorUI: {Globals.ShowMonitorUI}\n" +
+            $"DisconnectedTimeLimit: {Globals.DisconnectedTimeLimit} ms\nSaveMessages: {Globals.SaveMessages}\n" +
+            $"SaveMessagesFolder: {Globals.SaveMessagesFolder}\nDebug_ReturnMessagePath: {Globals.Debug_ReturnMessagePath}")
+        {
+        }
+    }
+}

@@ -1,0 +1,34 @@
+// Replacement for the data-capture library's selection dialog: the data folder and the
+// destination grid's EPSG code, OK or Cancel.
+using Acquire.Direct.Settings;
+
+namespace Acquire.Direct
+{
+    class SelectionDialog : Form
+    {
+        readonly TextBox folder = new TextBox { Left = 140, Top = 12, Width = 320 };
+        readonly TextBox epsg = new TextBox { Left = 140, Top = 44, Width = 100 };
+
+        public SelectionDialog(OperationMode mode, string currentFolder, int currentEpsg)
+        {
+            Text = $"Select {mode} data";
+            ClientSize = new System.Drawing.Size(480, 120);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterScreen;
+            folder.Text = currentFolder;
+            epsg.Text = currentEpsg == 0 ? "" : currentEpsg.ToString();
+            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Left = 300, Top = 80 };
+            var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Left = 385, Top = 80 };
+            Controls.AddRange(new Control[]
+            {
+                new Label { Text = "Data folder", Left = 12, Top = 15, Width = 120 }, folder,
+                new Label { Text = "Grid EPSG code", Left = 12, Top = 47, Width = 120 }, epsg, ok, cancel
+            });
+            AcceptButton = ok;
+            CancelButton = cancel;
+        }
+
+        public string Folder => folder.Text.Trim();
+        public string Epsg => epsg.Text.Trim();
+    }
+}
