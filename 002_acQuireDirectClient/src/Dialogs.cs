@@ -11,11 +11,10 @@ namespace acQuireDirectClient
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterScreen;
             MaximizeBox = MinimizeBox = false;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            Padding = new Padding(12);
-            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
-            Controls.Add(new Label { Text = text, AutoSize = true, Dock = DockStyle.Top, Padding = new Padding(0, 0, 0, 12) });
+            var label = new Label { Text = text, AutoSize = true, Location = new Point(12, 12) };
+            Controls.Add(label);
+            ClientSize = new Size(Math.Max(label.PreferredWidth, 200) + 24, label.PreferredHeight + 60);
+            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(ClientSize.Width - 87, ClientSize.Height - 35) };
             Controls.Add(ok);
             AcceptButton = ok;
         }
@@ -24,7 +23,7 @@ namespace acQuireDirectClient
     public class AboutDialog : InfoDialog
     {
         public AboutDialog() : base("About " + Application.ProductName,
-            $"{Application.ProductName}\nBuild {Globals.BuildID}\nVersion {Application.ProductVersion}")
+            $"{Application.ProductName}\nBuild {Globals.BuildID}\nVersion {typeof(AboutDialog).Assembly.GetName().Version}")
         {
         }
     }

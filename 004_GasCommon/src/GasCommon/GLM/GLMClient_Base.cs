@@ -448,7 +448,9 @@ namespace GasCommon.GLM
             GLMStatus = GLMStatusEnum.ServerDisconnected;
             OnDisConnected(this, new EventArgs());
             Logging.LogInfo(this, "TCP Server Disconnected");
-            StartIdleTimer();
+            // A failed retry also lands here; the countdown runs from the first disconnect.
+            if (!disconnectTimer.Enabled)
+                StartIdleTimer();
             if (AutoRetry)
                 RetryConnection();
         }
