@@ -8,6 +8,7 @@ namespace Acquire.Library.Automation
     {
         int? Id { get; set; }
         string Name { get; set; }
+        string Description { get; set; }
         IList<AcquireJobTask> Tasks { get; }
     }
 
@@ -17,6 +18,7 @@ namespace Acquire.Library.Automation
 
         public int? Id { get; set; }
         public string Name { get; set; }
+        public string Description { get; set; }
         public IList<AcquireJobTask> Tasks { get; } = new List<AcquireJobTask>();
     }
 
@@ -26,6 +28,8 @@ namespace Acquire.Library.Automation
 
         public int? Id { get; set; }
         public string Name { get; set; }
+        public string TaskType { get; set; }
+        public string Parameters { get; set; }
     }
 
     public class JobLoader
@@ -107,10 +111,23 @@ namespace Acquire.Library.Automation
             !r.IsActive && (!jobId.HasValue || r.JobId == jobId) && (!from.HasValue || r.StartTime >= from) && (!to.HasValue || r.StartTime <= to);
     }
 
+    /// <summary>
+    /// When a caching group is refreshed: from Start, every IntervalMinutes, on the given days.
+    /// </summary>
+    public class CompoundSchedule
+    {
+        public bool Enabled { get; set; }
+        public DateTime Start { get; set; }
+        public int IntervalMinutes { get; set; }
+        public List<DayOfWeek> DaysOfWeek { get; } = new List<DayOfWeek>();
+    }
+
     public interface ICachedCompoundGroup
     {
         int? Id { get; }
         string Label { get; set; }
+        CompoundSchedule Schedule { get; }
+        List<string> Compounds { get; }
         IDataStore DataStore { get; set; }
         DatabaseAccess DataAccessProvider { get; set; }
         void Save();
@@ -124,19 +141,14 @@ namespace Acquire.Library.Automation
     {
         public const string LogTypeName = "Caching";
 
-        public int? Id { get; private set; }
+        public int? Id { get; set; }
         public string Label { get; set; }
+        public CompoundSchedule Schedule { get; } = new CompoundSchedule();
+        public List<string> Compounds { get; } = new List<string>();
         public IDataStore DataStore { get; set; }
         public DatabaseAccess DataAccessProvider { get; set; }
 
-        public void Save() => DataAccessProvider.Use(s =>
-        {
-            if (!Id.HasValue)
-            {
-                Id = DatabaseAccess.NewId(s);
-                s.CachedGroups.Add(this);
-            }
-        });
+        public void Save() => DataAccessProvider.Use(s => Id = DatabaseAccess.Upsert(s, s.CachedGroups, this, Id, g => g.Id));
 
         public void Delete() => DataAccessProvider.Use(s =>
         {

@@ -74,13 +74,26 @@ namespace Acquire.Library.Database
 
         internal static int NewId(Store s) => s.NextId++;
 
+        /// <summary>
+        /// Stores a record in place of the one with its id, or as a new record with a new id;
+        /// returns its id.
+        /// </summary>
+        internal static int Upsert<T>(Store s, List<T> records, T record, int? id, Func<T, int?> idOf)
+        {
+            int at = id.HasValue ? records.FindIndex(r => idOf(r) == id) : -1;
+            if (at >= 0)
+                records[at] = record;
+            else
+            {
+                records.Add(record);
+                id = NewId(s);
+            }
+            return id.Value;
+        }
+
         public void Save(IJob job) => Use(s =>
         {
-            if (!job.Id.HasValue)
-            {
-                job.Id = NewId(s);
-                s.Jobs.Add(job);
-            }
+            job.Id = Upsert(s, s.Jobs, job, job.Id, j => j.Id);
             foreach (var task in job.Tasks.Where(t => !t.Id.HasValue))
                 task.Id = NewId(s);
         });

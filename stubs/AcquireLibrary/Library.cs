@@ -13,6 +13,13 @@ namespace Acquire.Library
         string Location { get; }
     }
 
+    /// <summary>
+    /// A form definition of the database's schema.
+    /// </summary>
+    public interface IFormDef
+    {
+    }
+
     public class DataStore : IDataStore
     {
         public string Name { get; set; }

@@ -34,22 +34,23 @@ namespace Acquire.Library.Mail
         public string Body { get; set; }
     }
 
+    public enum MailTemplateStatus { Active, Disabled }
+
     public class MailTemplateModel
     {
         public int? MailTemplateId { get; set; }
+        public MailTemplateStatus Status { get; set; }
         public string Name { get; set; }
         public string ToAddresses { get; set; }
         public string Subject { get; set; }
         public string Body { get; set; }
 
-        public void Save(DatabaseAccess database) => database.Use(s =>
-        {
-            if (!MailTemplateId.HasValue)
-            {
-                MailTemplateId = DatabaseAccess.NewId(s);
-                s.MailTemplates.Add(this);
-            }
-        });
+        /// <summary>
+        /// A mail made from this template.
+        /// </summary>
+        public MailModel MailModel => new MailModel(this);
+
+        public void Save(DatabaseAccess database) => database.Use(s => MailTemplateId = DatabaseAccess.Upsert(s, s.MailTemplates, this, MailTemplateId, t => t.MailTemplateId));
 
         public void Delete(DatabaseAccess database) => database.Use(s =>
         {

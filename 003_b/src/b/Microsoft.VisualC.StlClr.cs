@@ -269,33 +269,38 @@ struct AFX_EXCEPTION_LINK
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct AcqCIntArray
+unsafe struct AcqCIntArray
 {
-    long _data;
+    internal int* Items;
+    internal int Count;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct AcqCParamArray
+unsafe struct AcqCParamArray
 {
-    long _data;
+    /// <summary>Count name and value pairs: Items holds 2 * Count strings, each name followed by its value.</summary>
+    internal sbyte** Items;
+    internal int Count;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct AcqCStringArray
+unsafe struct AcqCStringArray
 {
-    long _data;
+    internal sbyte** Items;
+    internal int Count;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct AcqFormArray
+unsafe struct AcqFormArray
 {
-    long _data;
+    internal AcqFormDef* Items;
+    internal int Count;
 }
 
 
@@ -327,17 +332,21 @@ struct CImportObject
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=40)]
 [System.Runtime.CompilerServices.NativeCppClass()]
 [System.Runtime.CompilerServices.UnsafeValueType()]
-struct CImportSource
+unsafe struct CImportSource
 {
-    long _data;
+    internal int Id;
+    internal int Type;
+    internal sbyte* Name;
+    internal sbyte* Data;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CIntegrationImport
+unsafe struct CIntegrationImport
 {
-    long _data;
+    internal CImportSource* Items;
+    internal int Count;
 }
 
 
@@ -352,51 +361,71 @@ struct CMutex
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=248)]
 [System.Runtime.CompilerServices.NativeCppClass()]
 [System.Runtime.CompilerServices.UnsafeValueType()]
-struct CNeoAutomationJob
+unsafe struct CNeoAutomationJob
 {
-    long _data;
+    internal int Id;
+    internal sbyte* Name;
+    internal sbyte* Description;
+    internal CNeoAutomationTask* Tasks;
+    internal int TaskCount;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoAutomationJobArray
+unsafe struct CNeoAutomationJobArray
 {
-    long _data;
+    internal CNeoAutomationJob* Items;
+    internal int Count;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=80)]
 [System.Runtime.CompilerServices.NativeCppClass()]
 [System.Runtime.CompilerServices.UnsafeValueType()]
-struct CNeoAutomationJobRun
+unsafe struct CNeoAutomationJobRun
 {
-    long _data;
+    internal int JobRunId;
+    internal int JobId;
+    internal NeoTypes.JobStatus Status;
+    internal _SYSTEMTIME StartTime;
+    internal _SYSTEMTIME EndTime;
+    internal CNeoAutomationTaskRun* TaskRuns;
+    internal int TaskRunCount;
+    internal sbyte* JobName;
+    internal sbyte* Details;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoAutomationJobRunHistory
+unsafe struct CNeoAutomationJobRunHistory
 {
-    long _data;
+    internal CNeoAutomationJobRun* Items;
+    internal int Count;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=64)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoAutomationTask
+unsafe struct CNeoAutomationTask
 {
-    long _data;
+    internal int Id;
+    internal sbyte* Name;
+    internal sbyte* TaskType;
+    internal sbyte* Parameters;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=96)]
 [System.Runtime.CompilerServices.NativeCppClass()]
 [System.Runtime.CompilerServices.UnsafeValueType()]
-struct CNeoAutomationTaskRun
+unsafe struct CNeoAutomationTaskRun
 {
-    long _data;
+    internal int TaskId;
+    internal NeoTypes.JobTaskStatus Status;
+    internal AcqCStringArray LogKeys;
+    internal AcqCStringArray LogMessages;
 }
 
 
@@ -410,91 +439,121 @@ struct CNeoDataStoresArray
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=32)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoField
+unsafe struct CNeoField
 {
-    long _data;
+    internal sbyte* Name;
+    internal NeoTypes.ElementType Type;
+    internal int Size;
+    internal sbyte* Description;
+    internal byte IsNaturalKeyField;
+    internal byte IsUniqueIdField;
+    internal byte IsVirtual;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoFieldsArray
+unsafe struct CNeoFieldsArray
 {
-    long _data;
+    internal CNeoField* Items;
+    internal int Count;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoGroupArray
+unsafe struct CNeoGroupArray
 {
-    long _data;
+    internal void* Items;
+    internal int Count;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=96)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoMailTemplate
+unsafe struct CNeoMailTemplate
 {
-    long _data;
+    internal int Id;
+    internal CMailTemplateStatus Status;
+    internal sbyte* Name;
+    internal sbyte* ToAddresses;
+    internal sbyte* Subject;
+    internal sbyte* Body;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoMailTemplateArray
+unsafe struct CNeoMailTemplateArray
 {
-    long _data;
+    internal CNeoMailTemplate* Items;
+    internal int Count;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=136)]
 [System.Runtime.CompilerServices.NativeCppClass()]
 [System.Runtime.CompilerServices.UnsafeValueType()]
-struct CNeoSchedule
+unsafe struct CNeoSchedule
 {
-    long _data;
+    internal byte Enabled;
+    internal int IntervalMinutes;
+    internal _SYSTEMTIME Start;
+    internal AcqCIntArray DaysOfWeek;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=200)]
 [System.Runtime.CompilerServices.NativeCppClass()]
 [System.Runtime.CompilerServices.UnsafeValueType()]
-struct CNeoScheduleGroup
+unsafe struct CNeoScheduleGroup
 {
-    long _data;
+    internal int Id;
+    internal sbyte* Label;
+    internal CNeoSchedule Schedule;
+    internal AcqCStringArray Compounds;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoScheduleGroupArray
+unsafe struct CNeoScheduleGroupArray
 {
-    long _data;
+    internal CNeoScheduleGroup* Items;
+    internal int Count;
+}
+
+
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Explicit, Size=24)]
+[System.Runtime.CompilerServices.NativeCppClass()]
+unsafe struct CNeoVariant
+{
+    [System.Runtime.InteropServices.FieldOffset(0)] internal NeoTypes.ElementType Type;
+    [System.Runtime.InteropServices.FieldOffset(4)] internal byte IsNull;
+    [System.Runtime.InteropServices.FieldOffset(8)] internal long Long;
+    [System.Runtime.InteropServices.FieldOffset(8)] internal int Integer;
+    [System.Runtime.InteropServices.FieldOffset(8)] internal double Double;
+    [System.Runtime.InteropServices.FieldOffset(8)] internal byte Boolean;
+    [System.Runtime.InteropServices.FieldOffset(8)] internal sbyte* String;
+    [System.Runtime.InteropServices.FieldOffset(8)] internal _SYSTEMTIME DateTime;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=24)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoVariant
+unsafe struct CNeoVariantArray
 {
-    long _data;
-}
-
-
-[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=24)]
-[System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoVariantArray
-{
-    long _data;
+    internal CNeoVariant* Values;
+    internal int Count;
 }
 
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct CNeoVariantData
+unsafe struct CNeoVariantData
 {
-    long _data;
+    internal CNeoVariantArray* Rows;
+    internal int Count;
 }
 
 
@@ -564,9 +623,12 @@ struct IUnknown
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=8)]
 [System.Runtime.CompilerServices.NativeCppClass()]
-struct NeoInterface
+unsafe struct NeoInterface
 {
-    int _data;
+    /// <summary>0 for a usable link.</summary>
+    internal byte Invalid;
+    /// <summary>The key of the link's Neo among the open links.</summary>
+    internal int LinkId;
 }
 
 
@@ -615,9 +677,16 @@ struct _SECURITY_ATTRIBUTES
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)]
 [System.Runtime.CompilerServices.NativeCppClass()]
 [System.Runtime.CompilerServices.UnsafeValueType()]
-struct _SYSTEMTIME
+unsafe struct _SYSTEMTIME
 {
-    short _data;
+    internal short wYear;
+    internal short wMonth;
+    internal short wDayOfWeek;
+    internal short wDay;
+    internal short wHour;
+    internal short wMinute;
+    internal short wSecond;
+    internal short wMilliseconds;
 }
 
 

@@ -167,7 +167,7 @@ namespace msclr.interop {
 /// Managed wrapper around one NeoAccess connection, exposed to native callers that pass strings as
 /// sbyte pointers.
 /// </summary>
-internal class Neo
+internal partial class Neo
 {
 	public bool IsValid;
 
@@ -396,8 +396,26 @@ internal class Neo
 		NeoAccess.SetConfigurationConnection(new String(conn), new String(configFilePath));
 	}
 
+	/// <summary>
+	/// Converts x, y and z in place from the first WKT coordinate system to the second; they are
+	/// left as they were when either system cannot be read or the conversion fails.
+	/// </summary>
 	public static unsafe void ConvertCoordinate(sbyte* fromwkt, sbyte* destwkt, double* x, double* y, double* z)
 	{
+		try
+		{
+			var factory = new ProjNet.CoordinateSystems.CoordinateSystemFactory();
+			var transformation = new ProjNet.CoordinateSystems.Transformations.CoordinateTransformationFactory().CreateFromCoordinateSystems(
+				factory.CreateFromWkt(new String(fromwkt)), factory.CreateFromWkt(new String(destwkt)));
+			double tx = *x, ty = *y, tz = *z;
+			transformation.MathTransform.Transform(ref tx, ref ty, ref tz);
+			*x = tx;
+			*y = ty;
+			*z = tz;
+		}
+		catch (Exception)
+		{
+		}
 	}
     public static void InitialiseBrowser()
     {
