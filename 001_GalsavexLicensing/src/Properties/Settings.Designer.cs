@@ -19,21 +19,17 @@ namespace Galsavex.Licensing.Properties {
             }
         }
         
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("-----BEGIN PUBLIC KEY-----\nMIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAiq5+gSSDVyhoVg2Hb3W+\nyJe8pcPZsCnPtkTWuuAY5ygItTDdsmsdsoWyJ4WYmVLPsHrBY13zV1XTJZBZW36x\nzFR8lnOscFf6RSB4DPtffT3Qnueimqg5chMaLH17gO+oXZWdQKNpHFLWT5R8Cb1s\nN1/YawcGI/xtSlc01hc6qJF2DBtkRSYkq1TCwOI0yyDPANrxzl3sKTM5XMCfI21w\nUM/sHpH/5NqjfweL6pBvQzzugKGuzjjNgGiboFvHuA652mv0c+CuREFu3rwte6tn\nCP2ZADW9Jd1QEWzZkwPKp/31UqhP4FI1LHuFI0IeZmdN4Mb6hbVxCQtzLn2OuW72\nxwIDAQAB\n-----END PUBLIC KEY-----")]
         public string SignerKey {
             get {
-                return ((string)(this["SignerKey"]));
+                return "-----BEGIN PUBLIC KEY-----\nMIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAiq5+gSSDVyhoVg2Hb3W+\nyJe8pcPZsCnPtkTWuuAY5ygItTDdsmsdsoWyJ4WYmVLPsHrBY13zV1XTJZBZW36x\nzFR8lnOscFf6RSB4DPtffT3Qnueimqg5chMaLH17gO+oXZWdQKNpHFLWT5R8Cb1s\nN1/YawcGI/xtSlc01hc6qJF2DBtkRSYkq1TCwOI0yyDPANrxzl3sKTM5XMCfI21w\nUM/sHpH/5NqjfweL6pBvQzzugKGuzjjNgGiboFvHuA652mv0c+CuREFu3rwte6tn\nCP2ZADW9Jd1QEWzZkwPKp/31UqhP4FI1LHuFI0IeZmdN4Mb6hbVxCQtzLn2OuW72\nxwIDAQAB\n-----END PUBLIC KEY-----";
             }
         }
         
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("-----BEGIN PUBLIC KEY-----\nMIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAyGRXOPb2ZHh8Op8HZUVk\noDhBgRiNRLzQQbY3kuARTs6V7NyaBS2c9d5kqnGPx3EJML0aYq7cvWmKeGc3YO9k\niCUJTGNdVHgkxZX9/Zrn4vSnuoKul1dwniHbR2s3b59bl1OPA3OwlVVwN670vl0g\nmkaQ9NrlBTp93gTDpjKcneSjC4jlHztNlJOccF3MNS2i4B+jao88nk0A/J/Tjpnp\nuvbcwtKMLBBMF0jUIgX4dn9z2T8ocxwvr1F9vJsv+B0FZL6Lpr68A+m5Ihmh8taP\n5nqF16Rk8IfwAbY2uNr8hR441BhUF7x6CsoAMCA3/bz4+cpvVPUZZ1VoW/OzbiRg\nBQIDAQAB\n-----END PUBLIC KEY-----")]
         public string DevSignerKey {
             get {
-                return ((string)(this["DevSignerKey"]));
+                return "-----BEGIN PUBLIC KEY-----\nMIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAyGRXOPb2ZHh8Op8HZUVk\noDhBgRiNRLzQQbY3kuARTs6V7NyaBS2c9d5kqnGPx3EJML0aYq7cvWmKeGc3YO9k\niCUJTGNdVHgkxZX9/Zrn4vSnuoKul1dwniHbR2s3b59bl1OPA3OwlVVwN670vl0g\nmkaQ9NrlBTp93gTDpjKcneSjC4jlHztNlJOccF3MNS2i4B+jao88nk0A/J/Tjpnp\nuvbcwtKMLBBMF0jUIgX4dn9z2T8ocxwvr1F9vJsv+B0FZL6Lpr68A+m5Ihmh8taP\n5nqF16Rk8IfwAbY2uNr8hR441BhUF7x6CsoAMCA3/bz4+cpvVPUZZ1VoW/OzbiRg\nBQIDAQAB\n-----END PUBLIC KEY-----";
             }
         }
         
