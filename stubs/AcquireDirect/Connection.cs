@@ -121,29 +121,38 @@ namespace Acquire.Direct
 
         /// <summary>
         /// Asks for the data folder and the destination grid's EPSG code; OK selects every field
-        /// the folder's files hold.
+        /// the folder's files hold. A code that is not a whole number or a folder that cannot be
+        /// read is shown while the dialog stays open, to be corrected or cancelled.
         /// </summary>
         public DialogResult ShowSelectionDialog()
         {
             using (var dialog = new SelectionDialog(Mode, options.Folder, EPSGCode))
             {
+                int epsg = 0;
+                Dictionary<string, Table> files = null;
+                dialog.FormClosing += (sender, e) =>
+                {
+                    if (dialog.DialogResult != DialogResult.OK)
+                        return;
+                    string error = null;
+                    if (!int.TryParse(dialog.Epsg, NumberStyles.Integer, Inv, out epsg))
+                        error = "The EPSG code must be a whole number";
+                    else
+                        try { files = ReadFiles(dialog.Folder); }
+                        catch (IOException ex) { error = ex.Message; }
+                    if (error != null)
+                    {
+                        MessageBox.Show(dialog, error);
+                        e.Cancel = true;
+                    }
+                };
                 var result = dialog.ShowDialog();
                 if (result != DialogResult.OK)
                     return result;
-                if (!int.TryParse(dialog.Epsg, NumberStyles.Integer, Inv, out int epsg))
-                    throw new AcquireDirectException("The EPSG code must be a whole number");
-                try
-                {
-                    var files = ReadFiles(dialog.Folder);
-                    options.Folder = dialog.Folder;
-                    EPSGCode = epsg;
-                    foreach (var page in options.Pages)
-                        page.Fields = page.FieldsOf(files);
-                }
-                catch (IOException ex)
-                {
-                    throw new AcquireDirectException(ex.Message);
-                }
+                options.Folder = dialog.Folder;
+                EPSGCode = epsg;
+                foreach (var page in options.Pages)
+                    page.Fields = page.FieldsOf(files);
                 return result;
             }
         }
