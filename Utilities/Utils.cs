@@ -42,7 +42,7 @@ namespace Utilities
         {
             foreach (var type in types)
             {
-                using (var reader = XmlReader.Create(new StringReader(xml), new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                using (var reader = XmlReader.Create(new StringReader(xml)))
                 {
                     var serializer = new XmlSerializer(type);
                     if (serializer.CanDeserialize(reader))

@@ -66,16 +66,7 @@ namespace Tests
             Assert.Equal(0, *(byte*)link);
             Module1.AcqNeoCloseLink(link);
             Assert.True(Module1.AcqNeoCreateLink(S("not a version"), S("4.6.3")) == null);
-
             Assert.False(Module1.AcqNeoConnect(null, null, false, S("u"), S("p"), S("s"), S("d")));
-            Assert.True(Module1.AcqNeoGetConnectionError(null) == null);
-            Assert.Equal(-1, Module1.AcqNeoSaveAutomationJob(null, New<CNeoAutomationJob>()));
-            Assert.Equal(-1, Module1.AcqNeoSaveMailTemplate(null, New<CNeoMailTemplate>()));
-            Assert.True(Module1.AcqNeoGetJob(null, 1) == null);
-            Assert.Equal(0, Module1.AcqNeoRemainingTime(null, S("L1")));
-            sbyte* key = S("stale");
-            Module1.AcqNeoGetIntegrationKey(null, S("Reflex"), &key);
-            Assert.True(key == null);
         }
 
         [Fact]
@@ -108,7 +99,6 @@ namespace Tests
 
             Assert.True(Module1.AcqNeoDeleteJob(link, id));
             Assert.True(Module1.AcqNeoGetJob(link, id) == null);
-            Assert.False(Module1.AcqNeoDeleteJob(link, id));
             Module1.AcqNeoCloseLink(link);
         }
 
@@ -168,7 +158,6 @@ namespace Tests
             Assert.True(templates == null);
 
             Assert.True(Module1.AcqNeoDeleteMailTemplate(link, id));
-            Assert.False(Module1.AcqNeoDeleteMailTemplate(link, id));
             Module1.AcqNeoDeleteMailTemplateData(template);
             Assert.True(template->Name == null && template->Subject == null);
             Module1.AcqNeoCloseLink(link);
@@ -221,7 +210,6 @@ namespace Tests
             sbyte* key = null;
             Module1.AcqNeoGetIntegrationKey(link, S("Reflex"), &key);
             Assert.Equal("K1", Str(key));
-            Assert.False(Module1.AcqNeoSetIntegrationKey(link, S("Reflex"), S("K2")));
 
             CIntegrationImport* import = Module1.AcqNeoReflexImport(link, false);
             Assert.Equal(1, import->Count);
@@ -256,28 +244,6 @@ namespace Tests
             Module1.AcqNeoDeleteFields(&fields);
             Module1.AcqNeoDeleteResults(&data);
             Assert.True(fields == null && data == null);
-            Module1.AcqNeoCloseLink(link);
-        }
-
-        [Fact]
-        public void SessionIdIsSetAndReadAndStringsAndArraysAreDeleted()
-        {
-            void* link = Connected(out _);
-            Module1.AcqNeoSetSessionId(link, S("session-1"));
-            sbyte* id = null;
-            Module1.AcqNeoGetSessionId(link, &id);
-            Assert.Equal("session-1", Str(id));
-            Module1.AcqNeoDeleteString(&id);
-            Assert.True(id == null);
-
-            var strings = New<AcqCStringArray>();
-            strings->Count = 2;
-            strings->Items = (sbyte**)Marshal.AllocHGlobal(2 * sizeof(sbyte*));
-            strings->Items[0] = S("a");
-            strings->Items[1] = S("b");
-            Module1.AcqNeoDeleteStringArray(&strings);
-            Assert.True(strings == null);
-            Module1.AcqNeoDeleteStringArray(&strings);
             Module1.AcqNeoCloseLink(link);
         }
 

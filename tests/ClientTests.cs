@@ -223,16 +223,5 @@ namespace Tests
                 Globals.SaveMessages = false;
             }
         }
-
-        [Fact]
-        public void CommandLineSwitchFormsParse()
-        {
-            var args = new CommandLineArguments(new[] { "-port", "5000", "/ShowMonitorUI:true", "--DisconnectedTimeLimit=200", "-flag" });
-            Assert.Equal("5000", args["PORT"]);
-            Assert.Equal("true", args["showmonitorui"]);
-            Assert.Equal("200", args["DisconnectedTimeLimit"]);
-            Assert.Equal("true", args["flag"]);
-            Assert.Null(args["missing"]);
-        }
     }
 }

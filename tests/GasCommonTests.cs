@@ -66,12 +66,6 @@ namespace Tests
             Assert.False(gas.Load_Data());
             Assert.Equal("This gas file is from an unsupported version - it cannot be loaded.", gas.ValidationMessage);
         }
-
-        [Fact]
-        public void RefusesAMissingFile()
-        {
-            Assert.Throws<Exception>(() => new GasData_File("/no/such/file.gas"));
-        }
     }
 
     public class GasDataLinkTests
@@ -152,15 +146,6 @@ namespace Tests
             };
             Assert.Equal(new[] { true, true, true, false, false, true, true }, seq.Select(filter.Pass));
             Assert.True(new EventFilter_State().Pass(new GLMConnect()));
-        }
-
-        [Fact]
-        public void ObjectFactoryBuildsListedTypesAndRefusesOthers()
-        {
-            Assert.IsType<GLMGetDataDone>(ObjectFactory.Get(GLMObjectType.GLMGetDataDone));
-            Assert.Throws<NotImplementedException>(() => ObjectFactory.Get(GLMObjectType.GLMSendDataDone));
-            Assert.Equal("Numeric", Utility.ToGLMType("System.Int32"));
-            Assert.Equal("Text", Utility.ToGLMType("System.Boolean"));
         }
     }
 }

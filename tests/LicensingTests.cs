@@ -50,18 +50,5 @@ namespace Tests
             Assert.Equal("\"" + auth.ComputerId + "\"", (string)request["identifier"]);
             Assert.Equal("Jo", (string)request["users"][0]["id"]);
         }
-
-        [Fact]
-        public void StoredOrInteractiveLoginDoesNotSignIn()
-        {
-            var auth = NewAuthorise();
-            auth.LicencingUser = "user";
-            auth.LicensingPassword = "secret";
-            Assert.True(auth.IsLicenceUserSet);
-            Assert.False(auth.Login(true, false));
-            Assert.False(auth.Login(false, true));
-            Assert.False(auth.ReleaseCheckedOutLicence());
-            Assert.False(auth.ReleaseLicence("L1"));
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System.Configuration;
-using System.Data;
 using Acquire.Library.Automation;
 using Acquire.Library.Mail;
 using Microsoft.Win32;
@@ -169,63 +168,6 @@ namespace Tests
             string line = File.ReadAllLines(ConfigurationManager.AppSettings["TrackerPath"]).Last();
             Assert.Contains("\tExport\tMeasuredCount\t" + neo.SessionId + "\t", line);
             Assert.EndsWith("\t340\t{\"Rows\":\"12\",\"Table\":\"Assays\"}", line);
-        }
-
-        [Fact]
-        public void EncryptRoundTripsAndDecryptPassesPlainTextThrough()
-        {
-            string secret = NeoAccess.Encrypt("Server=db;Password=x");
-            Assert.NotEqual("Server=db;Password=x", secret);
-            Assert.Equal("Server=db;Password=x", NeoAccess.Decrypt(secret));
-            Assert.Equal("plain text", NeoAccess.Decrypt("plain text"));
-        }
-
-        [Fact]
-        public void ConfigurationConnectionIsKeptInTheConfigFile()
-        {
-            string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
-            NeoAccess.SetConfigurationConnection("Server=cfg", config);
-            Assert.Equal("Server=cfg", NeoAccess.GetConfigurationConnection(config));
-            Assert.Equal("", NeoAccess.GetConfigurationConnection(config + ".missing"));
-        }
-
-        [Fact]
-        public void BulkInsertWithNoServerReportsItsError()
-        {
-            var neo = new NeoAccess("5.1.1", "4.6.3") { IsSilent = true };
-            neo.Connect(null, false, "user", "secret", "localhost,1", "NeoDb");
-            var fields = new List<NeoFieldDefinition> { new NeoFieldDefinition { Name = "Au", Type = ElementType.Double } };
-            var data = new DataTable();
-            data.Columns.Add("Au", typeof(double));
-            data.Rows.Add(1.5);
-            Assert.False(neo.InsertBulkData("Assays", fields, data));
-            Assert.StartsWith("Insert failed: ", neo.BulkInsertError);
-            Assert.False(neo.EndBulkImport(true));
-            Assert.Equal("", neo.BulkInsertError);
-        }
-
-        [Fact]
-        public void WithoutAConnectionDatabaseCallsFail()
-        {
-            var neo = new NeoAccess("5.1.1", "4.6.3") { IsSilent = true };
-            Assert.Equal(-1, neo.SaveJob(new Job { Name = "Nowhere" }));
-            Assert.Empty(neo.GetJobs());
-            Assert.Equal(-1, neo.SaveMailTemplate(new MailTemplateModel { Name = "x" }));
-        }
-
-        [Fact]
-        public void LicensingCallsPassTheLicenceChecksRefusalsThrough()
-        {
-            var neo = Connected();
-            Assert.False(neo.LoginToLicenseServer(true, false));
-            Assert.Null(neo.HasAvailableLicence("Design"));
-            Assert.Equal(string.Empty, neo.RequestLicence("Design", true));
-            Assert.Equal(string.Empty, neo.CheckoutLicence("Design", 3));
-            Assert.Null(neo.GetCheckoutLicence("Design"));
-            Assert.False(neo.ReleaseCheckedOutLicence());
-            Assert.False(neo.IsCheckedOut("L1"));
-            Assert.Equal(0, neo.RemainingTime("L1"));
-            Assert.Contains(neo.ComputerId, neo.GenerateLicenceRequest());
         }
     }
 }

@@ -9,9 +9,10 @@ using Acquire.Reflex;
 using NeoConnection;
 
 /// <summary>
-/// The members the link functions forward to, each mirroring its NeoAccess member; as with the
-/// others, an exception gives false, null, -1 or an empty result instead of reaching the native
-/// caller.
+/// The members the link functions forward to, each mirroring its NeoAccess member. SaveJob,
+/// GetJob, the run and caching history members, SaveMailTemplate and InsertBulkData catch an
+/// exception and give false, null, -1 or an empty result, and RecordMetric drops it; the others
+/// let it through.
 /// </summary>
 internal partial class Neo
 {
