@@ -59,6 +59,53 @@ namespace Tests
             string back = XmlHelper.XmlToNetStyle(typeof(GLMGetData), java, true, true);
             Assert.StartsWith("<GLMGetData  xmlns:xsi=", back);
             Assert.Contains("<Inner/></GLMGetData>", back);
+            // A root with no attributes left gets its namespaces back too, so xsi-prefixed attributes stay bound.
+            System.Xml.Linq.XDocument.Parse(XmlHelper.XmlToNetStyle(typeof(GLMGetViewListDone), "<GLMGetViewListDone><view xsi:nil=\"true\"/></GLMGetViewListDone>"));
+        }
+
+        [Fact]
+        public void ServerKeepsOneClientAndFreesItsPortWhenDisposed()
+        {
+            int port = FreePort();
+            var atFirst = new BlockingCollection<string>();
+            var atSecond = new BlockingCollection<string>();
+            using (var server = new TcpServer())
+            {
+                server.StartAsync(port);
+                var first = new TcpCom.TcpClient();
+                var firstUp = new ManualResetEventSlim();
+                first.ServerConnected += (o, e) => firstUp.Set();
+                first.OnMessageReceived += (o, e) => atFirst.Add(e.XML);
+                first.ConnectAsync("127.0.0.1", port);
+                Assert.True(firstUp.Wait(5000));
+                Thread.Sleep(200);
+                using (var second = new TcpCom.TcpClient())
+                {
+                    second.OnMessageReceived += (o, e) => atSecond.Add(e.XML);
+                    second.ConnectAsync("127.0.0.1", port);
+                    Thread.Sleep(500);
+                    for (int i = 0; i < 10; i++, Thread.Sleep(30))
+                        server.SendMessageAsync(new GLMGetViewList());
+                    Thread.Sleep(500);
+                    Assert.Equal(10, atFirst.Count);
+                    Assert.Empty(atSecond);
+                }
+                // Once the first client has gone, a new one is served.
+                first.Dispose();
+                Thread.Sleep(500);
+                using (var third = new TcpCom.TcpClient())
+                {
+                    var atThird = new BlockingCollection<string>();
+                    third.OnMessageReceived += (o, e) => atThird.Add(e.XML);
+                    third.ConnectAsync("127.0.0.1", port);
+                    Thread.Sleep(500);
+                    server.SendMessageAsync(new GLMGetViewList());
+                    Assert.True(atThird.TryTake(out _, 5000));
+                }
+            }
+            var again = new TcpListener(IPAddress.Any, port);
+            again.Start();
+            again.Stop();
         }
     }
 }

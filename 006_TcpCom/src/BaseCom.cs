@@ -13,7 +13,7 @@ namespace TcpCom
 {
     public  abstract class BaseCom : IDisposable
     {
-        private bool _dead;
+        protected bool _dead;
 
         public bool UserRequestedCancel { get; set; } 
 
@@ -23,7 +23,7 @@ namespace TcpCom
         
         NetworkStream Stream;
 
-        static int msgID;
+        int msgID;
         
         protected System.Net.Sockets.TcpClient tcp;
 
@@ -228,7 +228,7 @@ namespace TcpCom
         }
 
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             tcp?.Close();
             tcp?.Dispose();

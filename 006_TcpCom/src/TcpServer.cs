@@ -41,7 +41,15 @@ namespace TcpCom
 
         protected override void OnDisconnected()
         {
+            tcp?.Close();
             ClientDisconnected(this, lastClientIP);
+        }
+
+        public override void Dispose()
+        {
+            StopListener();
+            listener?.Stop();
+            base.Dispose();
         }
 
 
@@ -52,7 +60,14 @@ namespace TcpCom
                 try
                 {
 
-                    tcp = listener.AcceptTcpClient(); //blocks
+                    var client = listener.AcceptTcpClient(); //blocks
+                    // one client at a time: a newcomer is refused while another is connected
+                    if (Connected)
+                    {
+                        client.Close();
+                        continue;
+                    }
+                    tcp = client;
 
                     lastClientIP = tcp.Client.RemoteEndPoint as IPEndPoint;
                     ClientConnected(this, lastClientIP);
@@ -63,6 +78,8 @@ namespace TcpCom
                 }
                 catch (Exception err)
                 {
+                    if (_dead)
+                        return;
                     RaiseError(this, err);
                     Thread.Sleep(10);
                 }

@@ -37,7 +37,7 @@ namespace TcpCom
                 xml = Regex.Replace(xml, @"<\?xml[^>]*>", string.Empty);
 
             // put the namespaces back - on the type element so as to cover as many references as we can
-            xml = Regex.Replace(xml, "<" + type.Name + " ", "<" + type.Name + "  xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" ");
+            xml = Regex.Replace(xml, "<" + type.Name + @"(?=[\s/>])", "<" + type.Name + "  xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" ");
 
             if (forcePascalCaseElementNames)
             {
