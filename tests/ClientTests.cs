@@ -90,6 +90,16 @@ namespace Tests
                 Assert.Empty(reply.columns ?? new xColumn[0]);
                 Assert.Empty(reply.DRs ?? new xDR[0]);
                 Assert.NotNull(reply.specialColumns);
+                // An extraction that fails reaches the link's own error log, not the thread pool, and the link carries on.
+                var errors = new BlockingCollection<string>();
+                Action<string> record = line => { if (line.Contains(" ERROR ") && line.Contains("NullReferenceException")) errors.Add(line); };
+                Utilities.Logging.LineWritten += record;
+                host.Client.acquireConnection = AcquireDirectFactory.CreateAcquireDirect().CreateConnection(Selection("Drillhole", "missing", "Assays=Au_ppm|Numeric"));
+                host.Server.SendMessageAsync(new GLMGetData { viewName = "holes" });
+                host.Server.SendMessageAsync(GasDataLinkTests.Data("East"));
+                host.Next<GLMSendDataDone>();
+                Utilities.Logging.LineWritten -= record;
+                Assert.Single(errors);
             }
         }
 
@@ -135,6 +145,17 @@ namespace Tests
                 Assert.All(new[] { special.id, special.dh_group, special.dh_depth_from, special.dh_depth_to, special.map_east, special.map_north, special.map_elevation },
                     name => Assert.Contains(name, aliases));
                 Assert.Equal("WGS 84 S UTM Zone 50", special.map_proj);
+                // Numbers keep their points where the decimal separator is a comma.
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Assert.Equal(reply.DRs.Select(r => r.Value), new AcquireHelper().GetData(host.Client.acquireConnection).DRs.Select(r => r.Value));
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
             }
         }
 

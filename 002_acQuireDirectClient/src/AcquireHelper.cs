@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Acquire.Direct;
@@ -175,9 +176,9 @@ namespace acQuireDirectClient
                         // A missing coordinate is written as 0 through GetValueOrDefault, so a
                         // blank location becomes a point at the grid origin rather than an empty
                         // cell.
-                        row.Append("," + sample.FromCoordinate.East.GetValueOrDefault().ToString());
-                        row.Append("," + sample.FromCoordinate.North.GetValueOrDefault().ToString());
-                        row.Append("," + sample.FromCoordinate.RL.GetValueOrDefault().ToString());
+                        row.Append("," + sample.FromCoordinate.East.GetValueOrDefault().ToString(CultureInfo.InvariantCulture));
+                        row.Append("," + sample.FromCoordinate.North.GetValueOrDefault().ToString(CultureInfo.InvariantCulture));
+                        row.Append("," + sample.FromCoordinate.RL.GetValueOrDefault().ToString(CultureInfo.InvariantCulture));
 
                    
 
@@ -379,13 +380,13 @@ namespace acQuireDirectClient
                         // values repeat on each interval row of that hole.
                         row = new StringBuilder(rowForCollar.ToString());
                         row.Append("," + Sub(sample.SampleID ?? String.Empty));
-                        row.Append("," + sample.From.GetValueOrDefault().ToString());
-                        row.Append("," + sample.To.GetValueOrDefault().ToString());
+                        row.Append("," + sample.From.GetValueOrDefault().ToString(CultureInfo.InvariantCulture));
+                        row.Append("," + sample.To.GetValueOrDefault().ToString(CultureInfo.InvariantCulture));
                         // The map position of an interval is the midpoint of its from and to
                         // coordinates. If either end is missing, 0 is written.
-                        row.Append("," + MidPoint(sample.FromCoordinate.East, sample.ToCoordinate.East).GetValueOrDefault().ToString());
-                        row.Append("," + MidPoint(sample.FromCoordinate.North, sample.ToCoordinate.North).GetValueOrDefault().ToString());
-                        row.Append("," + MidPoint(sample.FromCoordinate.RL, sample.ToCoordinate.RL).GetValueOrDefault().ToString());
+                        row.Append("," + MidPoint(sample.FromCoordinate.East, sample.ToCoordinate.East).GetValueOrDefault().ToString(CultureInfo.InvariantCulture));
+                        row.Append("," + MidPoint(sample.FromCoordinate.North, sample.ToCoordinate.North).GetValueOrDefault().ToString(CultureInfo.InvariantCulture));
+                        row.Append("," + MidPoint(sample.FromCoordinate.RL, sample.ToCoordinate.RL).GetValueOrDefault().ToString(CultureInfo.InvariantCulture));
 
                         foreach (xColumn fld in colsInterval)
                         {

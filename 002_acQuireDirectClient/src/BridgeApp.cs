@@ -267,10 +267,10 @@ namespace acQuireDirectClient
 
 
         /// <summary>
-        /// This is async void with no await, so ReturnData runs synchronously. Any exception it
-        /// rethrows escapes the handler, not a returned task.
+        /// ReturnData runs synchronously; an exception it rethrows goes back to the receive loop,
+        /// which logs it and carries on.
         /// </summary>
-        protected override async void Handle_GLMGetData(int? msgID, GLMGetData msgin)
+        protected override void Handle_GLMGetData(int? msgID, GLMGetData msgin)
         {
             Logging.LogInfo(this, $"[msg:{msgID}]");
             Logging.LogInfo(this, $"Received: GLMGetData, viewName : {msgin.viewName}");

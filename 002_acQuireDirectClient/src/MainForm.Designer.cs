@@ -206,7 +206,7 @@ namespace acQuireDirectClient {
             // radioButton2
             // 
             radioButton2.AutoSize = true;
-            radioButton2.Checked = true;
+            radioButton2.Checked = false;
             radioButton2.ImageAlign = ContentAlignment.TopRight;
             radioButton2.Location = new Point(56, 330);
             radioButton2.Margin = new Padding(6, 7, 6, 7);

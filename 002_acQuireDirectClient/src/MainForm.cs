@@ -58,8 +58,9 @@ namespace acQuireDirectClient
                     Cursor.Current = Cursors.Default;
                 }
             }
-            catch (InvalidOperationException ex)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is AcquireDirectException)
             {
+                Cursor = Cursors.Default;
                 MessageBox.Show(ex.Message);
             }
         }
@@ -108,10 +109,17 @@ namespace acQuireDirectClient
         private DialogResult ShowAcquireDialogue()
         {
             // The form is disabled while the external selection dialog is up so nothing here can
-            // be clicked. It is enabled again before returning.
+            // be clicked. It is enabled again before returning, also when the dialog throws.
             this.Enabled = false;
-            DialogResult dialogResult = this.acquireConnection.ShowSelectionDialog();
-            this.Enabled = true;
+            DialogResult dialogResult;
+            try
+            {
+                dialogResult = this.acquireConnection.ShowSelectionDialog();
+            }
+            finally
+            {
+                this.Enabled = true;
+            }
             this.BringWindowToFront();
             return dialogResult;
         }
@@ -170,7 +178,8 @@ namespace acQuireDirectClient
                 if (this.saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     this.selectionFileName.Text = this.saveFileDialog.FileName;
-                    this.SaveSelectionToFile(this.selectionFileName.Text);
+                    if (!this.SaveSelectionToFile(this.selectionFileName.Text))
+                    { return; }
                     // The view name is the file name without folder or extension, e.g.
                     // "C:\data\holes.sel" gives "holes".
                     this.ViewName = Path.GetFileNameWithoutExtension(this.selectionFileName.Text);
@@ -183,13 +192,13 @@ namespace acQuireDirectClient
             }
         }
 
-        private void SaveSelectionToFile(string filePath)
+        private bool SaveSelectionToFile(string filePath)
         {
             // A null or empty path does nothing and shows no message. This covers the cleared path
             // left by btnCreateSelection_Click.
             if (String.IsNullOrEmpty(filePath))
             {
-                return;
+                return false;
             }
 
             try
@@ -206,7 +215,9 @@ namespace acQuireDirectClient
             {
                 MessageBox.Show("Failed to save the selection to: " + this.selectionFileName.Text + Environment.NewLine
                     + ex.Message);
+                return false;
             }
+            return true;
         }
 
         private void SaveSelectionToCustomFile_UNUSED()
