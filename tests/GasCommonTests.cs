@@ -25,7 +25,7 @@ namespace Tests
 <extraAttributes2><extraAttribute><name>All</name><visible>true</visible></extraAttribute></extraAttributes2>
 </GASMetaData>";
 
-        static string WriteGasFile(string version)
+        static string WriteGasFile(string version, string metaName = "metadata.xml", string meta = Meta)
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + " test-file.gas");
             using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
@@ -36,7 +36,7 @@ namespace Tests
                         w.Write(text);
                 }
                 Add("data.csv", "Sample,East,North,Cu\n\"S1\",500000,6000000,12.5,0,0,0,0\nS2,500100,6000100,7,0,1,0,0\n");
-                Add("metadata.xml", Meta);
+                Add(metaName, meta);
                 Add("version.txt", version);
             }
             return path;
@@ -57,6 +57,18 @@ namespace Tests
             Assert.Equal(32755, gas.SpecialCol_map_epsg);
             Assert.Equal("Colour", gas.SymbologyTitle);
             Assert.Equal((0, 0, 0), Assert.Single(gas.uniqueAttCombinations));
+        }
+
+        [Fact]
+        public void LoadsNumberedMetadataAndADateColumnWithASpaceFromAFileOpenForReading()
+        {
+            string path = WriteGasFile("5.2", "metadata.1.xml", Meta.Replace("</map_proj>", "</map_proj><dateTime>Cu%2C ppm</dateTime>"));
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                var gas = new GasData_File(path);
+                Assert.True(gas.Load_Data(), gas.ValidationMessage);
+                Assert.Equal(12.5, Assert.Single(gas.RawDataCsv.Rows.Cast<System.Data.DataRow>())["Cu,_ppm"]);
+            }
         }
 
         [Fact]

@@ -41,14 +41,14 @@ namespace GasCommon
         {
             bool rtn = true;
 
-            MemoryStream msCSVData = new MemoryStream();
+            MemoryStream msCSVData = null;
             Stream metaData = null;
             Stream metaData_1 = null;
             Stream gasVer = null;
 
             // Every entry stream is read inside this using block, because the entry streams depend
             // on the archive staying open.
-            using (FileStream fs = new FileStream(gasFilePath, FileMode.Open))
+            using (FileStream fs = new FileStream(gasFilePath, FileMode.Open, FileAccess.Read))
             {
                 using (ZipArchive zip = new ZipArchive(fs, ZipArchiveMode.Read))
                 {
@@ -60,6 +60,7 @@ namespace GasCommon
                         {
                             // The CSV is copied into memory at once. The metadata and version
                             // entries are only opened here and are read after the loop.
+                            msCSVData = new MemoryStream();
                             entry.Open().CopyTo(msCSVData);
                         }
                         if (entry.FullName.ToLower() == "metadata.xml")
@@ -76,9 +77,8 @@ namespace GasCommon
                         }
                     }
 
-                    // msCSVData is created above and is never null here, so a missing data.csv is
-                    // not caught by this check.
-                    if (metaData == null || gasVer == null || msCSVData == null)
+                    // Either metadata file will do; data.csv and version.txt must both be there.
+                    if ((metaData == null && metaData_1 == null) || gasVer == null || msCSVData == null)
                     {
                         throw new Exception("Gas File Could Not Be Opened");
                     }
@@ -157,23 +157,23 @@ namespace GasCommon
         }
         
         /// <summary>
-        /// Text that does not parse as a decimal is accepted as it stands. Only a parsed
-        /// major.minor value below 5.1 is rejected.
+        /// Text whose major.minor part does not parse as a decimal is accepted as it stands. Only
+        /// a parsed major.minor value below 5.1 is rejected.
         /// </summary>
         bool GetFormatVersion(string versionText)
         {           
             try
             {
                 decimal versionNum;
-                if(!decimal.TryParse(versionText, out versionNum))
+                // This keeps only the first two dot-separated parts, so "5.1" and "5.1.2" give 5.1;
+                // a version with no dot, such as "6", gives 6.0.
+                string[] versionParts = (versionText.Trim() + ".0").Split('.');
+                if(!decimal.TryParse(versionParts[0] + "." + versionParts[1], out versionNum))
                 {
                     return true;
                 }
 
-                // This keeps only the first two dot-separated parts, so "5.1" gives 5.1. A version
-                // with no dot, such as "6", has no second part, throws IndexOutOfRange, and is
-                // reported as unsupported.
-                gasMajorVer = decimal.Parse(versionText.Split('.')[0] + "." + versionText.Split('.')[1]);
+                gasMajorVer = versionNum;
                 if (gasMajorVer < 5.1M)
                 {
                     ValidationMessage += "This gas file is from an unsupported version - it cannot be loaded.";
@@ -290,9 +290,7 @@ namespace GasCommon
             specialColumnNode = specialColumnsNode.SelectSingleNode("dateTime");
             if (specialColumnNode != null && !string.IsNullOrEmpty(specialColumnNode.InnerText.Trim()))
             {
-                // This date-time lookup does not change spaces to underscores, unlike the other
-                // special columns.
-                SafeColumnAppend((AllColumns[Utils.UnEscape(specialColumnNode.InnerText.Trim())]));
+                SafeColumnAppend((AllColumns[Utils.UnEscape(specialColumnNode.InnerText.Trim()).Replace(" ", "_")]));
             }
 
             specialColumnNode = specialColumnsNode.SelectSingleNode("map_elevation");
@@ -403,7 +401,7 @@ namespace GasCommon
             XmlNode filterAttributesNode = metaDataDoc.DocumentElement.SelectSingleNode("/GASMetaData/extraAttributes2");
             if (filterAttributesNode == null) return;
 
-            foreach (XmlNode node in filterAttributesNode.SelectNodes("//extraAttribute"))
+            foreach (XmlNode node in filterAttributesNode.SelectNodes("extraAttribute"))
             {
                 string name = Utils.UnEscape(node.SelectSingleNode("name").InnerText);
 
@@ -461,6 +459,8 @@ namespace GasCommon
             }
 
             long rowNum = 0;
+            // The last column listed always keeps its own index, so this counts the data fields.
+            int fieldCount = AllColumns.Values.Max(c => c.csvIndex) + 1;
             try
             {
                 while (!dataReader.EndOfStream)
@@ -487,11 +487,11 @@ namespace GasCommon
 
 
                     // The four attribute codes follow the data fields in each CSV line. With 10
-                    // columns they are fields 10 to 13.
-                    drToAdd[FIXEDColumn_EXTRA] = SetObjectType(thisLine[AllColumns.Count], typeof(string));
-                    drToAdd[FIXEDColumn_COLOUR] = SetObjectType(thisLine[AllColumns.Count + 1], typeof(string));
-                    drToAdd[FIXEDColumn_SHAPE] = SetObjectType(thisLine[AllColumns.Count + 2], typeof(string));
-                    drToAdd[FIXEDColumn_SIZE] = SetObjectType(thisLine[AllColumns.Count + 3], typeof(string));                  
+                    // columns they are fields 10 to 13; an alias listed twice still has its field.
+                    drToAdd[FIXEDColumn_EXTRA] = SetObjectType(thisLine[fieldCount], typeof(string));
+                    drToAdd[FIXEDColumn_COLOUR] = SetObjectType(thisLine[fieldCount + 1], typeof(string));
+                    drToAdd[FIXEDColumn_SHAPE] = SetObjectType(thisLine[fieldCount + 2], typeof(string));
+                    drToAdd[FIXEDColumn_SIZE] = SetObjectType(thisLine[fieldCount + 3], typeof(string));                  
                     
                     if(IsRowVisible(drToAdd))
                         dtRtn.Rows.Add(drToAdd);                    

@@ -52,7 +52,7 @@ namespace GasCommon
             // Adds a synthetic row-id column after the real ones, with index AllColumns.Count. The
             // row data has no field at that index; the value is filled from the row counter.
             AllColumns["ioGAS_RowID__"] = ("ioGAS_RowID__", "Text", AllColumns.Count);
-            Columns.Add(("ioGAS_RowID__", "Text", AllColumns.Count));
+            Columns.Add(AllColumns["ioGAS_RowID__"]);
             Load_SpecialColumns(msgID);
             if (string.IsNullOrEmpty(SpecialCol_East_FieldName) || string.IsNullOrEmpty(SpecialCol_North_FieldName))
             {
@@ -217,9 +217,7 @@ namespace GasCommon
             int colID = 0;
             foreach (xColumn col in data_message.columns)
             {
-                // Unlike the file loader, alias names here are not unescaped, but special column
-                // names are, so an escaped name may not match its column.
-                string clname = col.aliasName.Replace(" ", "_");
+                string clname = Utils.UnEscape(col.aliasName.Replace(" ", "_"));
                 Columns.Add((clname, 
                             col.type, 
                             colID));

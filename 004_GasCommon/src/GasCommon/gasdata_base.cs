@@ -606,17 +606,15 @@ namespace GasCommon
 
             if (propertyType == typeof(int))
             {
-                // A failed integer parse returns an empty string rather than DBNull, so an int
-                // column receives a string here, unlike the decimal and double cases above. Values
-                // outside the int range also count as failures.
+                // Values outside the int range also count as failures and give DBNull.
                 if (false == int.TryParse(strInput, numberStyles, cultureInfo, out var d))
-                    return string.Empty; return d;
+                    return System.DBNull.Value; return d;
             }
 
             if (propertyType == typeof(long))
             {
                 if (false == long.TryParse(strInput, numberStyles, cultureInfo, out var d))
-                    return string.Empty; return d;
+                    return System.DBNull.Value; return d;
             }
 
             if (propertyType == typeof(string))

@@ -372,6 +372,7 @@ namespace GasCommon.GLM
 
         public void Dispose()
         {
+            disconnectTimer.Dispose();
             if (tcpClient != null)
             {
                 tcpClient.Close();
