@@ -46,6 +46,38 @@ namespace Tests
         }
 
         [Fact]
+        public void BulkImportGoesToTheDatabaseConnectedAtItsStart()
+        {
+            // Two stand-in servers on this machine that take a connection and close it.
+            var first = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            var second = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            first.Start();
+            second.Start();
+            try
+            {
+                var neo = new NeoAccess("5.1.1", "4.6.3") { IsSilent = true };
+                var fields = new List<NeoFieldDefinition> { new NeoFieldDefinition { Name = "Au", Type = ElementType.Double } };
+                var data = new System.Data.DataTable();
+                data.Columns.Add("Au", typeof(double));
+                foreach (var server in new[] { first, second })
+                {
+                    Assert.True(neo.Connect(null, false, "user", "secret", "127.0.0.1," + ((System.Net.IPEndPoint)server.LocalEndpoint).Port, "Neo" + Guid.NewGuid().ToString("N")));
+                    var accepted = server.AcceptTcpClientAsync();
+                    var insert = System.Threading.Tasks.Task.Run(() => neo.InsertBulkData("Assays", fields, data));
+                    Assert.True(accepted.Wait(20000), "the import did not reach the connected database");
+                    accepted.Result.Close();
+                    Assert.False(insert.Result);
+                    neo.EndBulkImport(false);
+                }
+            }
+            finally
+            {
+                first.Stop();
+                second.Stop();
+            }
+        }
+
+        [Fact]
         public void JobIsSavedFoundItsQueuedRunDeletedAndTheJobDeleted()
         {
             var neo = Connected();

@@ -67,7 +67,7 @@ namespace NeoConnection
 			{
 				// The connection is opened once and reused for every batch, so all inserts share
 				// one transaction.
-				if (connection == null)
+				if (connection == null || connection.State == ConnectionState.Closed)
 				{
 					try
 					{
@@ -76,8 +76,8 @@ namespace NeoConnection
 					}
 					catch (Exception e)
 					{
-						// On failure the field stays holding an unopened connection, so later
-						// reads skip this block and return it without retrying.
+						// On failure the field holds an unopened connection, which the next read
+						// tries to open again.
 						if (!Silent)
 							MessageBox.Show(LastError = string.Format("Failed to connect to the database: {0}", e.Message));
 					}
@@ -242,6 +242,7 @@ namespace NeoConnection
 			{
 				// Forces a new copier per call so it picks up the current destination, batch size
 				// and timeout while staying in the shared transaction.
+				bulkCopy?.Close();
 				bulkCopy = null;
 				if (DestinationTableName != destination)
 				{
@@ -275,8 +276,8 @@ namespace NeoConnection
 		{
 			try
 			{
-				// Throws if no insert ever started a transaction; the catch then returns false and
-				// state is not reset.
+				// Throws if no insert ever started a transaction; the catch then records the error,
+				// drops the transaction and returns false.
 				if (commit)
 					transaction.Commit();
 				else
@@ -284,6 +285,7 @@ namespace NeoConnection
 
 				if (dataTable != null)
 					dataTable.Clear();
+				bulkCopy?.Close();
 				bulkCopy = null;
 				// Clearing these lets the next insert start a fresh transaction; the connection
 				// stays open for reuse.
@@ -291,8 +293,11 @@ namespace NeoConnection
 				dataTable = null;
 				return true;
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				// A transaction that failed to end cannot be used again; the next insert starts a new one.
+				LastError = string.Format("End transaction failed: {0}", e.Message);
+				transaction = null;
 			}
 			return false;
 		}

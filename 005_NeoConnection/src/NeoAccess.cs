@@ -1011,6 +1011,7 @@ namespace NeoConnection
             {
                 msgForm.Hide();
             }
+            msgForm.Dispose();
         }
 
         public ImportDefinition ReflexImport(bool loadnew)
@@ -1053,10 +1054,8 @@ namespace NeoConnection
         {
             if (bulkImport == null)
             {
-                if (string.IsNullOrEmpty(bulkImportConnectionString))
-                    bulkImportConnectionString = connectionString;
                 bulkImport = new BulkImport();
-                bulkImport.ConnectionString = bulkImportConnectionString;
+                bulkImport.ConnectionString = string.IsNullOrEmpty(bulkImportConnectionString) ? connectionString : bulkImportConnectionString;
                 bulkImport.Silent = IsSilent;
             }
             return bulkImport.InsertData(destinationTableName, fields, insertData);
