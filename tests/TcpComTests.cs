@@ -64,7 +64,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ServerKeepsOneClientAndFreesItsPortWhenDisposed()
+        public void ServerServesOneClientAtATimeAndFreesItsPortWhenDisposed()
         {
             int port = FreePort();
             var atFirst = new BlockingCollection<string>();
@@ -89,18 +89,11 @@ namespace Tests
                     Thread.Sleep(500);
                     Assert.Equal(10, atFirst.Count);
                     Assert.Empty(atSecond);
-                }
-                // Once the first client has gone, a new one is served.
-                first.Dispose();
-                Thread.Sleep(500);
-                using (var third = new TcpCom.TcpClient())
-                {
-                    var atThird = new BlockingCollection<string>();
-                    third.OnMessageReceived += (o, e) => atThird.Add(e.XML);
-                    third.ConnectAsync("127.0.0.1", port);
+                    // Once the first client has gone, the waiting one is served.
+                    first.Dispose();
                     Thread.Sleep(500);
                     server.SendMessageAsync(new GLMGetViewList());
-                    Assert.True(atThird.TryTake(out _, 5000));
+                    Assert.True(atSecond.TryTake(out _, 5000));
                 }
             }
             var again = new TcpListener(IPAddress.Any, port);

@@ -65,7 +65,15 @@ namespace TcpCom
             //Receive on own thread
             ThreadPool.QueueUserWorkItem(o =>
             {
-                ReceiveLoop(stream);
+                try
+                {
+                    ReceiveLoop(stream);
+                }
+                catch (ArgumentException err)
+                {
+                    // the connection was closed on this side before the loop could read from it
+                    this.LogInfo($"Receive loop not started: {err.Message}");
+                }
             });
 
             //Send loop, so the handling of sending is on its own thread.

@@ -60,19 +60,16 @@ namespace TcpCom
                 try
                 {
 
-                    var client = listener.AcceptTcpClient(); //blocks
-                    // one client at a time: a newcomer is refused while another is connected
-                    if (Connected)
-                    {
-                        client.Close();
-                        continue;
-                    }
-                    tcp = client;
+                    tcp = listener.AcceptTcpClient(); //blocks
 
                     lastClientIP = tcp.Client.RemoteEndPoint as IPEndPoint;
                     ClientConnected(this, lastClientIP);
 
                     StartLoops(tcp.GetStream());
+
+                    // one client at a time: the next is accepted once this one has gone
+                    while (Connected)
+                        Thread.Sleep(100);
 
 
                 }
