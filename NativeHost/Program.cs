@@ -1,4 +1,4 @@
-// Stands for the native host program of the bridge (003_b): it calls the Acq* exports the way
+// Stands for the native host program of the bridge (`b/`): it calls the Acq* exports the way
 // that program does, with C strings, handles and native structures only, and frees what it is
 // handed with the matching delete exports.
 using System;
