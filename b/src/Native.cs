@@ -39,14 +39,6 @@ internal partial class Module1
         Marshal.FreeHGlobal((IntPtr)block);
     }
 
-    /// <summary>
-    /// Releases a native character buffer.
-    /// </summary>
-    internal static unsafe void sw(void* buffer)
-    {
-        NativeDeleteArray(buffer);
-    }
-
     static unsafe T* NewArray<T>(int count) where T : unmanaged
     {
         return count > 0 ? (T*)NativeNew((ulong)(count * sizeof(T))) : null;

@@ -54,11 +54,11 @@ namespace msclr.interop {
             }
         }
 
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
             // Only the explicit Dispose path walks the list, because during finalization the
             // listed objects may already have been finalized.
-            if (A_0) {
+            if (disposing) {
                 CleanUpList();
             }
         }
@@ -76,8 +76,8 @@ namespace msclr.interop {
     }
 
     /// <summary>
-    /// Wraps a native char buffer whose release goes through Module1.sw on both the dispose and the
-    /// finalize paths.
+    /// Wraps a native char buffer whose release goes through Module1.NativeDeleteArray on both the
+    /// dispose and the finalize paths.
     /// </summary>
     internal class NativeBuffer : msclr.interop.context_node_base, System.IDisposable
     {
@@ -85,21 +85,21 @@ namespace msclr.interop {
 
         unsafe void ReleasePointer()
         {
-            Module1.sw(((void*)(_ptr)));
+            Module1.NativeDeleteArray(_ptr);
         }
 
         unsafe void FinalizePointer()
         {
-            Module1.sw(((void*)(_ptr)));
+            Module1.NativeDeleteArray(_ptr);
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
-        protected virtual unsafe void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected virtual unsafe void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            // Both branches hand the same pointer to Module1.sw, so a second Dispose call passes
-            // the same pointer to it again.
-            if (A_0) {
-                Module1.sw(((void*)(_ptr)));
+            // Both branches hand the same pointer to Module1.NativeDeleteArray, so a second Dispose
+            // call passes the same pointer to it again.
+            if (disposing) {
+                Module1.NativeDeleteArray(_ptr);
             }
             else {
                 FinalizePointer();
@@ -143,11 +143,11 @@ namespace msclr.interop {
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
             // Both paths free the unmanaged block, because it is not reachable by the garbage
             // collector and would otherwise leak.
-            if (A_0) {
+            if (disposing) {
                 FreeHandle();
             }
             else {
@@ -278,8 +278,8 @@ internal partial class Neo
 	{
 		// The template is converted to a managed model before sending; the true flag is passed
 		// straight to Module1.GetMailModel.
-		MailTemplateModel modelFrommailMailTemplate = Module1.GetMailModel(email, true);
-		return this.m_neo.SendEmail(modelFrommailMailTemplate.MailModel);
+		MailTemplateModel mailTemplate = Module1.GetMailModel(email, true);
+		return this.m_neo.SendEmail(mailTemplate.MailModel);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -336,9 +336,9 @@ internal partial class Neo
 	{
 		// Native integers are copied into a managed list before the call, so NeoAccess never holds
 		// the native array.
-		List<int> sections2 = new List<int>();
-		Module1.CopyIntArray(sections2, sections);
-		this.m_neo.SetReflexSectionsAsProcessed(sections2);
+		List<int> sectionIds = new List<int>();
+		Module1.CopyIntArray(sectionIds, sections);
+		this.m_neo.SetReflexSectionsAsProcessed(sectionIds);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

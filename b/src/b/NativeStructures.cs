@@ -68,7 +68,7 @@ namespace b {
         /// </summary>
         public override string ToString()
         {
-            string text2;
+            string nestedText;
             string text;
             if (this.InnerException != null)
             {
@@ -81,11 +81,11 @@ namespace b {
 
             if (this.NestedException != null)
             {
-                text2 = this.NestedException.ToString();
+                nestedText = this.NestedException.ToString();
             }
             else
             {
-                text2 = string.Empty;
+                nestedText = string.Empty;
             }
 
             object[] args = new object[4];
@@ -107,9 +107,9 @@ namespace b {
             }
 
             args[2] = text;
-            if (text2 != null)
+            if (nestedText != null)
             {
-                text = text2;
+                text = nestedText;
             }
             else
             {
@@ -117,7 +117,7 @@ namespace b {
             }
 
             args[3] = text;
-            return string.Format("\n{0}: {1}\n--- Start of primary exception ---\n{2}\n--- End of primary exception ---\n\n--- Start of nested exception ---\n{3}\n--- End of nested exception ---\n", args);
+            return string.Format(formatString, args);
         }
 
         [System.Security.SecurityCritical()]
@@ -208,7 +208,6 @@ namespace b {
                 }
                 finally
                 {
-                    System.Collections.IEnumerator enum2 = enumerator;
                     System.IDisposable disposable = enumerator as System.IDisposable;
                     if (disposable != null)
                     {
