@@ -458,13 +458,13 @@ namespace acQuireDirectClient
                 // Made this weird to preserve the point sample functionality + the drillhole functionality
                 if (acquireConnection.Mode == OperationMode.Drillhole)
                 {
-                    AcquireDrillholeHelper xx = new AcquireDrillholeHelper(acquireConnection);
-                    xx.ExtractData(msg);
+                    AcquireDrillholeHelper drillholeHelper = new AcquireDrillholeHelper(acquireConnection);
+                    drillholeHelper.ExtractData(msg);
                 }
                 else
                 {
-                    AcquirePointSampleHelper xx = new AcquirePointSampleHelper(acquireConnection);
-                    xx.ExtractData(msg);
+                    AcquirePointSampleHelper pointSampleHelper = new AcquirePointSampleHelper(acquireConnection);
+                    pointSampleHelper.ExtractData(msg);
                 }
             }
             catch (AcquireDirectException ex)

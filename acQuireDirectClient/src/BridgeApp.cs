@@ -166,7 +166,7 @@ namespace acQuireDirectClient
         }
 
         /// <summary>
-        /// Called by ReturnData
+        /// Called by GetData
         /// </summary>
         private void GetTestData()
         {

@@ -44,8 +44,6 @@ namespace acQuireDirectClient
 
         protected override void OnTrayIconClick(MouseEventArgs e)
         {
-            MouseButtons btns = e.Button;
-
             base.OnTrayIconClick(e);
         }
 

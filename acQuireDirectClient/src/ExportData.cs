@@ -71,7 +71,7 @@ namespace acQuireDirectClient
                 stream.WriteLine("Geology page");
                 foreach (IGeologyInterval interval in page.Intervals)
                 {
-                    SaveGologyInterval(stream, interval);
+                    SaveGeologyInterval(stream, interval);
                 }
             }
         }
@@ -88,7 +88,7 @@ namespace acQuireDirectClient
             }
         }
 
-        private static void SaveGologyInterval(StreamWriter stream, IGeologyInterval interval)
+        private static void SaveGeologyInterval(StreamWriter stream, IGeologyInterval interval)
         {
             stream.WriteLine();
             stream.WriteLine("Priority: " + interval.Priority.ToString());
@@ -107,9 +107,9 @@ namespace acQuireDirectClient
 
         private static void SaveDetails(StreamWriter stream, IEnumerable<IDetail> details)
         {
-            foreach (IDetail details2 in details)
+            foreach (IDetail detail in details)
             {
-                stream.WriteLine(details2.Name + ": " + details2.Value);
+                stream.WriteLine(detail.Name + ": " + detail.Value);
             }
         }
 
