@@ -309,7 +309,7 @@ namespace GasCommon
             specialColumnNode = specialColumnsNode.SelectSingleNode("map_epsg");
             if (specialColumnNode != null && !string.IsNullOrEmpty(specialColumnNode.InnerText.Trim()))
                 SpecialCol_map_epsg = int.Parse(specialColumnNode.InnerText);
-            else SpecialCol_map_epsg = (int?)null;
+            else SpecialCol_map_epsg = null;
 
             return;
         }
@@ -441,7 +441,7 @@ namespace GasCommon
                     else 
                     { 
                         listOfColTypes.Add(Type.GetType("System.String"));
-                        col.MaxLength = 255;
+                        col.MaxLength = MAX_STRING_LENGTH;
                         col.DataType = listOfColTypes[i]; 
                     }
                     dtRtn.Columns.Add(col);

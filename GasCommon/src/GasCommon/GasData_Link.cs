@@ -87,7 +87,6 @@ namespace GasCommon
             {
                 for (int i = 0; i < Columns.Count; i++)
                 {
-                    string type = Columns[i].type.ToLower();
                     DataColumn col = new DataColumn(Columns[i].aliasName);
                     if (AllColumns[Columns[i].aliasName].type == "Numeric")
                     {
@@ -98,7 +97,7 @@ namespace GasCommon
                     else
                     {
                         listOfColTypes.Add(Type.GetType("System.String"));
-                        col.MaxLength = 255;
+                        col.MaxLength = MAX_STRING_LENGTH;
                         col.DataType = listOfColTypes[i];
                         col.AllowDBNull = true;
                     }
@@ -182,10 +181,10 @@ namespace GasCommon
                 // The same ARGB byte split is used as for file colours, so a=bytes[3] and
                 // b=bytes[0].
                 byte[] bytes = BitConverter.GetBytes(int.Parse(colour.colour.ToString()));
-                var a = (int)bytes[3];
-                var r = (int)bytes[2];
-                var g = (int)bytes[1];
-                var b = (int)bytes[0];
+                int a = bytes[3];
+                int r = bytes[2];
+                int g = bytes[1];
+                int b = bytes[0];
                 Colours.Add((colour.name, a, r, g, b, colour.visible));
             }
 

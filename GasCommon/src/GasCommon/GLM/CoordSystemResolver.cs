@@ -53,7 +53,7 @@ namespace GasCommon.GLM
             catch (Exception)
             {
                 // Errors are logged and swallowed here, so the method never throws to its caller.
-                Logging.LogError((object)this, "Error converting from EPSG code :{_epsg}");
+                Logging.LogError(this, "Error converting from EPSG code :{_epsg}");
                 _ret = "";
             }
             return _ret;

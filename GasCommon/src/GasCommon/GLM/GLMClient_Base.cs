@@ -110,7 +110,7 @@ namespace GasCommon.GLM
         protected virtual void ShutDown()
         {
             Stop(false);
-            ((IDisposable)this).Dispose();
+            Dispose();
         }
 
 
@@ -140,7 +140,7 @@ namespace GasCommon.GLM
         {
             // Always passes this object as sender, not the given source, and copies only the
             // message text.
-            OnRaiseNotification(this, new NotifyEventArgs { NotificationMessage = e.NotificationMessage }); ;
+            OnRaiseNotification(this, new NotifyEventArgs { NotificationMessage = e.NotificationMessage });
         }
 
 
