@@ -135,13 +135,13 @@ namespace NeoConnection
                 config.MailServerPassword = password;
                 config.MailServerPort = portno;
                 config.MailServerUseSsl = usessl;
-                var xxemail = new MailModel(null)
+                var email = new MailModel(null)
                 {
                     ToAddresses = toaddress,
                     Subject = "Test Email",
                     Body = "Email test successful"
                 };
-                MailHelper.Send(config, xxemail);
+                MailHelper.Send(config, email);
                 return true;
             }
             catch (Exception e) { MessageBox.Show(GetExceptionMessage(e)); }
